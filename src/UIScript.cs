@@ -1,12 +1,8 @@
 using DG.Tweening;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine;
-using SoltaRex;
-using UnityEngine.Networking;
 using System.Security.Cryptography;
 using UnityEngine.SceneManagement;  //加载场景
-using lanvilor;
 public class UIScript : MonoBehaviour
 {
     protected Youxi_Script youxi;
