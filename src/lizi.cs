@@ -25,6 +25,12 @@ public class lizi : MonoBehaviour {
 	}
 	public void chushihua(float sudu,float zuli,float zizhuan,float touming,float hp,float bianda)
 	{
+		this.sudu=sudu;
+		this.zuli=zuli;
+		duixiang_zizhuan=zizhuan;
+		this.touming=touming;
+		this.hp=hp;
+		this.bianda=bianda;
 	}
 	// Update is called once per frame
 	void FixedUpdate ()
