@@ -5,6 +5,11 @@ namespace TORVILOR
     public class AssetsBundlePathSetting
     {
         /// <summary>
+        /// The bundle server that UpdateBundleFromWebService uses when it is given no address; this machine by default.
+        /// </summary>
+        public static string HTTPSERVER_ADDRESS = "http://localhost/";
+
+        /// <summary>
         /// Every getter creates its directory on access, so reading a path has the side effect of
         /// making the folder.
         /// </summary>
