@@ -36,10 +36,10 @@ public static class Program
         switch (words[0])
         {
             case "frames": Engine.Step(int.Parse(words[1])); break;
-            case "click": Click(words[1], words[2].Split(' ')); break;
+            case "click": Click(words[1], words[2].Split(new[] { ' ' }, 2)); break;
             case "type": Found(words[1], false).GetComponent<InputField>().text = words.Length > 2 ? words[2] : ""; break;
-            case "touch": Mouse(words, true); break;
-            case "drag": Mouse(words, true); break;
+            case "touch":
+            case "drag": Engine.SetMouse(float.Parse(words[1]), float.Parse(words[2]), true); break;
             case "release": Engine.SetMouse(Input.mousePosition.x, Input.mousePosition.y, false); break;
             case "key":
                 if (words[1] != "escape") throw new ArgumentException("unknown key " + words[1]);
@@ -60,17 +60,11 @@ public static class Program
         return g;
     }
 
-    static void Mouse(string[] words, bool held)
-    {
-        string[] xy = words[1].Split(' ').Concat(words.Skip(2)).ToArray();
-        Engine.SetMouse(float.Parse(xy[0]), float.Parse(xy[1]), held);
-    }
-
     /// <summary>What a UI button does: the public method on the behaviours of the active object.</summary>
     static void Click(string objectName, string[] call)
     {
         GameObject target = Found(objectName, true);
-        string argument = call.Length > 1 ? string.Join(" ", call.Skip(1)) : null;
+        string argument = call.Length > 1 ? call[1] : null;
         foreach (var behaviour in target.GetComponents<MonoBehaviour>())
         {
             MethodInfo method = behaviour.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
