@@ -17,7 +17,7 @@ public class RoundTests
     public void J1_SplashMakesTheSdkCallsAndLoadsP001AfterOneSecond()
     {
         Engine.Quiet = true;
-        GameScene.Setup(System.IO.Path.GetTempPath());
+        GameScene.Setup(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ball-tests-" + Guid.NewGuid().ToString("N")));
         new GameObject("ApplicationScene").AddComponent<ApplicationScene>();
         Assert.Contains("[sdk] CallAction_Void(14,)", Engine.Log);
         Assert.Contains("[sdk] RegisterNotification()", Engine.Log);
