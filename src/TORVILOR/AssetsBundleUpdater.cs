@@ -23,14 +23,14 @@ namespace TORVILOR
         /// </summary>
         public const string MANIFEST_FILE_NAME = "AssetsBundleManifest.json";
 
-        private static string StreamingAssetsBundlePath
+        private static byte[] ReadFromStreamingAssets(string path)
         {
-            get { return Application.streamingAssetsPath + "/AssetsBundle"; }
+            return File.ReadAllBytes(Application.streamingAssetsPath + "/AssetsBundle/" + path);
         }
 
         public void UpdateBundleFromStreamingAssets(EventAssetsBundleDownload processCallback, EventAssetsBundlePredownload predownloadCallback, EventAssetsBundleUpdateFinish onFinishCallback)
         {
-            UpdateBundles(path => File.ReadAllBytes(StreamingAssetsBundlePath + "/" + path), processCallback, predownloadCallback, onFinishCallback, null);
+            UpdateBundles(ReadFromStreamingAssets, processCallback, predownloadCallback, onFinishCallback, null);
         }
 
         public void UpdateBundleFromWebService(string ipAddress, EventAssetsBundleDownload processCallback, EventAssetsBundlePredownload predownloadCallback, EventAssetsBundleUpdateFinish onFinishCallback, EventAssetsBundleDownloadProgress onDownloadProgressCallback)
@@ -52,14 +52,14 @@ namespace TORVILOR
         /// </summary>
         public void ForceReplaceBundleFromStreamingAssets()
         {
-            string manifestText = File.ReadAllText(StreamingAssetsBundlePath + "/" + MANIFEST_FILE_NAME);
+            byte[] manifestData = ReadFromStreamingAssets(MANIFEST_FILE_NAME);
             var manifest = new AssetsBundleManifest();
-            manifest.Serialize(manifestText);
+            manifest.Serialize(System.Text.Encoding.UTF8.GetString(manifestData));
             foreach (string path in manifest.ResHashValues.Keys)
             {
-                WriteLocal(path, File.ReadAllBytes(StreamingAssetsBundlePath + "/" + path));
+                WriteLocal(path, ReadFromStreamingAssets(path));
             }
-            File.WriteAllText(AssetsBundlePathSetting.AssetsBundleRootPath + "/" + MANIFEST_FILE_NAME, manifestText);
+            WriteLocal(MANIFEST_FILE_NAME, manifestData);
         }
 
         /// <summary>
