@@ -270,6 +270,9 @@ public class Yidong_Script : MonoBehaviour{
             if (RandomRange(0, 100) < 1){ tao(); }
         }
         else if(zhuangtai == "putong"){
+            if(mubiao != null && mubiao.GetComponent<Yidong_Script>().zhuangtai == "siwang"){ // 如果追踪目标已死亡
+                mubiao = null;
+            }
             if(mubiao == null){ // 如果追踪目标为空
                 FindTarget(); // 查找目标
             }
@@ -292,12 +295,14 @@ public class Yidong_Script : MonoBehaviour{
             }
         }
 
-        // Headings can wrap around 0/360. If the gap is over 180, the target is raised by 360
-        // before easing, so the turn goes the short way instead of the long way round.
+        // Headings can wrap around 0/360. If the gap is over 180, the target is moved by 360
+        // towards the current heading before easing, so the turn goes the short way instead of
+        // the long way round.
         if(Mathf.Abs(fangxiang - dangqian_fangxaing) > 180){ // 如果方向 - 当前方向 大于 180 
             // Eases one eighth of the remaining gap per call. Example: current 350, target 10
-            // gives a gap of 340, so it steps (370-350)/8 = 2.5 to reach 352.5.
-            dangqian_fangxaing += ((fangxiang+360) - dangqian_fangxaing) / 8; // 当前方向 
+            // gives a gap of 340, so it steps (370-350)/8 = 2.5 to reach 352.5; current 10,
+            // target 350 steps (-10-10)/8 = -2.5 to reach 7.5.
+            dangqian_fangxaing += ((fangxiang < dangqian_fangxaing ? fangxiang+360 : fangxiang-360) - dangqian_fangxaing) / 8; // 当前方向 
         }
         else{
             dangqian_fangxaing += (fangxiang - dangqian_fangxaing) / 8; // 当前方向
@@ -382,13 +387,15 @@ public class Yidong_Script : MonoBehaviour{
 
             // 撞击方向
             float ddd = Mathf.Abs(this.transform.eulerAngles.y - tui_jiaodu);
+            if (ddd > 180){ ddd = 360 - ddd; } // 取0~180的夹角
             if (jiaodu_xianshi != null){
                 Vector3 ddd1 = jiaodu_xianshi.transform.localEulerAngles;
                 ddd1.y = tui_jiaodu;
                 jiaodu_xianshi.transform.localEulerAngles = ddd1;
             }
-            // A head-on hit gives jiasudu near 1, and a hit at 90 degrees gives 0.5. At 180 or
-            // more, the previous value is kept.
+            // ddd is the angle between the heading and the push, 0 to 180 across the 0/360 wrap.
+            // A head-on hit gives jiasudu near 1, and a hit at 90 degrees gives 0.5. At exactly
+            // 180, the previous value is kept.
             if (ddd < 180){ jiasudu = (180 - ddd) / (180f); }
 
             // 攻击方的碰撞音效
@@ -490,10 +497,9 @@ public class Yidong_Script : MonoBehaviour{
                 gongjilaiyuan.GetComponent<Yidong_Script>().jisha += (jisha + 1);
 
                 Vector3 ddd1 = gongjilaiyuan.GetComponent<Yidong_Script>().mingzi.transform.localScale;
-                // The killer's name tag is sized from the victim's scale, not from the killer's
-                // own scale.
-                ddd1.x = 1f / (this.gameObject.transform.localScale.x);
-                ddd1.y = 1f / (this.gameObject.transform.localScale.y);
+                // The killer's name tag is counter-scaled with the killer's own scale.
+                ddd1.x = 1f / (gongjilaiyuan.transform.localScale.x);
+                ddd1.y = 1f / (gongjilaiyuan.transform.localScale.y);
                 gongjilaiyuan.GetComponent<Yidong_Script>().mingzi.transform.localScale = ddd1;
 
                 if (gongjilaiyuan.GetComponent<Yidong_Script>().woshijuese == 1){ // 如果是玩家 执行下面的语句

@@ -148,6 +148,27 @@ public class RoundTests
     }
 
     [Fact]
+    public void J7_RivalsTurnTheShortWayAcrossZeroAndDropADeadTarget()
+    {
+        Play.Boot();
+        Play.StartRound();
+        Yidong_Script rival = Play.Ball(1), target = Play.Ball(2);
+        rival.transform.position = Vector3.zero;
+        rival.cd = 10;
+        rival.dangqian_fangxaing = 10;
+        rival.fangxiang = 350;
+        Engine.Step(1);
+        Assert.Equal(7.5f, rival.dangqian_fangxaing, 1);
+
+        rival.cd = 0;
+        rival.mubiao = target.gameObject;
+        Play.Place(target, 100, 0);
+        Assert.Equal("siwang", target.zhuangtai);
+        Assert.NotSame(target.gameObject, rival.mubiao);
+        Assert.Equal("putong", rival.mubiao.GetComponent<Yidong_Script>().zhuangtai);
+    }
+
+    [Fact]
     public void J7_EdgeSensorsOutsideTheBandTurnARivalBack()
     {
         Play.Boot();
@@ -180,11 +201,25 @@ public class RoundTests
         Assert.Same(rival.gameObject, player.gongjilaiyuan);
         Assert.True(rival.qiu.GetComponent<Animation>().IsPlaying("shouji"));
         Assert.NotNull(GameObject.Find("zhuangji(Clone)"));
-        Assert.Equal(0.4f, Play.Youxi.pengzhuang_yinxiao.volume);
+        Assert.Equal(0.5f, Play.Youxi.pengzhuang_yinxiao.volume);
         Assert.True(Play.Youxi.pengzhuang_yinxiao.isPlaying);
         Assert.Equal(1, Handheld.VibrateCount);
         Engine.Step(10);
         Assert.True(Vector3.Distance(player.transform.position, rival.transform.position) > 3);
+    }
+
+    [Fact]
+    public void J8_TheBoostTakesTheAngleAcrossZeroAndTheVolumeItsFloor()
+    {
+        Play.Boot();
+        Play.StartRound();
+        Yidong_Script player = Play.Ball(0);
+        Vector3 at = player.transform.position;
+        // Heading 0, pushed towards 240: 120 degrees apart, a boost of 1/3, under the volume's floor.
+        Play.Place(Play.Ball(1), at.x + (float)(2.5 * Math.Sin(Math.PI / 3)), at.z + 1.25f);
+        Assert.Equal(240, player.tui_jiaodu, 3.0);
+        Assert.InRange(player.jiasudu, 0.28f, 0.34f);
+        Assert.Equal(0.4f, Play.Youxi.pengzhuang_yinxiao.volume);
     }
 
     [Fact]
@@ -205,7 +240,7 @@ public class RoundTests
         Assert.Equal(11, youxi.qiu_shuliang);
         Assert.Equal(3, player.jisha);
         Assert.Equal(1, youxi.jisha);
-        Assert.Equal(1 / 3.6f, player.mingzi.transform.localScale.x, 3);
+        Assert.Equal(1 / 3f, player.mingzi.transform.localScale.x, 3);
         Assert.Equal("+3", Play.Ui.jisha_dengji.text);
         Assert.True(youxi.qiuti_bianda_yinxiao.isPlaying);
         Engine.Step(20);
