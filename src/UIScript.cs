@@ -142,6 +142,7 @@ void Start()
     {
         kaishi_chuangkou.SetActive(false);
         jiesuan_chuangkou.SetActive(false);
+        shengji_chuangkou.SetActive(false);
         zhandou_chuangkou.SetActive(false);
         shezhi_chuangkou.SetActive(false);
         tishidonghua.SetActive(false);

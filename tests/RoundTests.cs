@@ -43,7 +43,7 @@ public class RoundTests
         Assert.True(youxi.bgm.enabled && youxi.bgm.isPlaying);
         Assert.True(Play.Ui.shake_kaiqi);
         Assert.True(Play.Active("kaishi_chuangkou"));
-        Assert.False(Play.Active("jiesuan_chuangkou") || Play.Active("ReviewVersion"));
+        Assert.False(Play.Active("jiesuan_chuangkou") || Play.Active("shengji_chuangkou") || Play.Active("ReviewVersion"));
         Assert.Equal(youxi.transform.position.x, youxi.qiu[0].transform.position.x);
         for (int i = 1; i < 12; i++)
         {
