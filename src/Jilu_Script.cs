@@ -81,7 +81,7 @@ public class Jilu_Script : MonoBehaviour {
 			}
 		}
 		// The name is written raw, so a name containing "_" adds fields and shifts nothing
-		// earlier, but str[5] on load keeps only its first piece.
+		// earlier; on load everything after the fifth "_" is the name.
 		baocun_shuju = baocun_shuju + "_" + dangqian_jilu_mingzi;
 		// Passing false overwrites the file instead of appending, so each save replaces the whole
 		// record.
@@ -101,8 +101,8 @@ public class Jilu_Script : MonoBehaviour {
 			CreateDetails ();
 		}
 		// Expects at least six fields; fewer, or a non-integer in the first five, throws during
-		// parsing.
-		string[] str = duqu_neirong.Split ('_');
+		// parsing. The sixth field keeps the rest of the line, so a name may contain "_".
+		string[] str = duqu_neirong.Split ('_', 6);
 		jilu_juese_yanse = int.Parse(str[0]);
 		jilu_sound = int.Parse(str[1]);
 		jilu_music = int.Parse(str[2]);
