@@ -30,11 +30,10 @@ public class ApplicationScene : WJApplication
 	override public void ApplicationDidEnterBackground()
 	{
 		base.ApplicationDidEnterBackground();
-		// The timestamp moves only after a foreground refresh, so short background visits are
-		// measured from that earlier entry, or from startup.
+		// Every background entry is timed from now, so only the latest visit counts.
+		mEnterBackgroundTime = System.DateTime.Now;
 		if (mIsPlayed)
 		{
-			mEnterBackgroundTime = System.DateTime.Now;
 			mIsPlayed = false;
 		}
 		

@@ -88,11 +88,17 @@ public class PageTests
         Assert.Empty(WJUtils.ScheduledNotifications);
         Assert.Equal(1, Count("[sdk] UpdateMoreGameData()"));
 
-        Thread.Sleep(TimeSpan.FromSeconds(30.5));
         Engine.Broadcast("OnApplicationPause", true);
+        Thread.Sleep(TimeSpan.FromSeconds(30.5));
         Engine.Broadcast("OnApplicationPause", false);
         Assert.Equal(2, Count("[sdk] UpdateMoreGameData()"));
         Assert.Equal(2, Engine.Log.Count(l => l.StartsWith("[sdk] CheckRatingOnStartup(")));
+        Engine.Broadcast("OnApplicationPause", true);
+        Engine.Broadcast("OnApplicationPause", false);
+        Assert.Equal(2, Count("[sdk] UpdateMoreGameData()"));
+        // A minute later another short visit: it is timed from its own entry, not from the one before.
+        FieldInfo entered = typeof(ApplicationScene).GetField("mEnterBackgroundTime", BindingFlags.Instance | BindingFlags.NonPublic);
+        entered.SetValue(app, ((DateTime)entered.GetValue(app)).AddSeconds(-60));
         Engine.Broadcast("OnApplicationPause", true);
         Engine.Broadcast("OnApplicationPause", false);
         Assert.Equal(2, Count("[sdk] UpdateMoreGameData()"));
