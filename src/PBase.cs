@@ -285,7 +285,7 @@ public abstract class PBase : MonoBehaviour {
 			mSnapshotWaterMark,
 			(tex2d2) => {
 				OnNotifySnapshotAfter ();
-				LBSnapshot.Current.ShowSnapshot (tex2d);
+				LBSnapshot.Current.ShowSnapshot (tex2d2);
                 WJUtils.UmengEvent ("useCamera");
                 return;
             },

@@ -129,6 +129,7 @@ public class PageTests
         Engine.Step(7);
         Assert.True(adsMask.activeSelf);
         Assert.Equal(Screen.width, LBSnapshot.Current.Shown.width);
+        Assert.Equal("Screenshot+SnapshotWaterMark", LBSnapshot.Current.Shown.name);
         Assert.Contains("[sdk] UmengEvent(useCamera)", Engine.Log);
 
         GameObject.Find("UI Root/Snapshot").GetComponent<Snapshot>().ClickClose();

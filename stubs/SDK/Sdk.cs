@@ -173,11 +173,13 @@ public static class WJUtils
         return lastScreenshot;
     }
 
-    /// <summary>Calls back with the last capture after the delay.</summary>
+    /// <summary>Calls back after the delay with the watermarked capture: a new blank texture of the last capture's size,
+    /// named after the capture and the watermark.</summary>
     public static void AppendWatermarkTemplate(GameObject watermark, Action<Texture2D> callback, float delay, int depth)
     {
-        Sdk.Log("AppendWatermarkTemplate(" + (watermark == null ? "null" : watermark.name) + ")");
-        Texture2D shot = lastScreenshot;
+        string watermarkName = watermark == null ? "null" : watermark.name;
+        Sdk.Log("AppendWatermarkTemplate(" + watermarkName + ")");
+        Texture2D shot = new Texture2D(lastScreenshot.width, lastScreenshot.height) { name = lastScreenshot.name + "+" + watermarkName };
         Engine.After(delay, () => callback(shot));
     }
 
