@@ -27,7 +27,6 @@ public class TipsAnimation : MonoBehaviour
 
     void Start()
     {
-        isPlayAnimation = false;
         img = GetComponent<Image>();
     }
 

@@ -25,7 +25,7 @@ public class xuliezhen : MonoBehaviour
 		{
 			shijian-=zhenlv;
 			dangqian_bianhao+=1;
-			if(dangqian_bianhao>=shuliang-1)
+			if(dangqian_bianhao>=shuliang)
 			{
 				dangqian_bianhao=0;
 				// Each wrap back to frame 0 uses up one play, and the object is destroyed after
