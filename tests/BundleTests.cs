@@ -137,6 +137,9 @@ public class BundleTests : IDisposable
             AssetsBundlePathSetting.HTTPSERVER_ADDRESS = "http://127.0.0.1:" + server.Port + "/";
             AssetsBundleManager.UpdateBundleFromWebService(Process, Predownload, Finish, Progress, "");
             Assert.Equal(new[] { "pre 1 5", "progress 0/5", "finish False" }, events);
+            events.Clear();
+            AssetsBundleManager.UpdateBundleFromWebService(Process, Predownload, Finish, Progress);
+            Assert.Equal(new[] { "pre 1 5", "progress 0/5", "finish False" }, events);
         }
         events.Clear();
         AssetsBundleManager.UpdateBundleFromWebService(Process, Predownload, Finish, Progress, AssetsBundlePathSetting.HTTPSERVER_ADDRESS);

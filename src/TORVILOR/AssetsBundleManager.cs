@@ -81,7 +81,7 @@ namespace TORVILOR
         /// <param name="onFinishCallback">下载完毕回调</param>
         /// <param name="onDownloadProgressCallback">下载进度回调</param>
         /// <param name="ipAddress">资源服务器地址，格式：http://127.0.0.1/优先使用该地址，如果为空会使用AssetsBundlePathSetting.HTTPSERVER_ADDRESS配置好的地址进行更新</param>
-        public static void UpdateBundleFromWebService(EventAssetsBundleDownload processCallback, EventAssetsBundlePredownload predownloadCallback, EventAssetsBundleUpdateFinish onFinishCallback, EventAssetsBundleDownloadProgress onDownloadProgressCallback, string ipAddress = "127.0.0.1")
+        public static void UpdateBundleFromWebService(EventAssetsBundleDownload processCallback, EventAssetsBundlePredownload predownloadCallback, EventAssetsBundleUpdateFinish onFinishCallback, EventAssetsBundleDownloadProgress onDownloadProgressCallback, string ipAddress = "")
         {
             Instance._UpdateBundleFromWebService(processCallback, predownloadCallback, ipAddress, onFinishCallback, onDownloadProgressCallback);
         }
