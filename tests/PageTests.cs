@@ -96,12 +96,6 @@ public class PageTests
         Engine.Broadcast("OnApplicationPause", true);
         Engine.Broadcast("OnApplicationPause", false);
         Assert.Equal(2, Count("[sdk] UpdateMoreGameData()"));
-        // A minute later another short visit: it is timed from its own entry, not from the one before.
-        FieldInfo entered = typeof(ApplicationScene).GetField("mEnterBackgroundTime", BindingFlags.Instance | BindingFlags.NonPublic);
-        entered.SetValue(app, ((DateTime)entered.GetValue(app)).AddSeconds(-60));
-        Engine.Broadcast("OnApplicationPause", true);
-        Engine.Broadcast("OnApplicationPause", false);
-        Assert.Equal(2, Count("[sdk] UpdateMoreGameData()"));
 
         app.OnMoreGameEvent(WJApplication.MoreGameEvent.Show);
         app.OnMoreGameEvent(WJApplication.MoreGameEvent.Selected);

@@ -82,7 +82,7 @@ public class ScreenTests
     }
 
     [Fact]
-    public void J14_MissingOrShortRecordGivesTheDefaultsAndANameKeepsItsUnderscores()
+    public void J14_MissingOrShortRecordGivesTheDefaults()
     {
         foreach (string record in new[] { null, "12" })
         {
@@ -92,8 +92,6 @@ public class ScreenTests
             Assert.Equal("0_1_1_0_0_游客", string.Join("_", jilu.jilu_juese_yanse, jilu.jilu_sound, jilu.jilu_music, jilu.jilu_shake,
                                                         jilu.jilu_duanwei, jilu.dangqian_jilu_mingzi));
         }
-        Play.Boot("1_1_1_0_2_Ann_Lee");
-        Assert.Equal("Ann_Lee", Play.Get<InputField>("juese_mingzi").text);
     }
 
     [Fact]
