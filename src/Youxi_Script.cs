@@ -46,7 +46,7 @@ public class Youxi_Script : MonoBehaviour
     protected float yidonghou_y;
     protected float juli;
     public float jiajiao;
-    protected float linshi;
+    protected float tuodong_danwei;
 
     public int dangqian_caizhi;
     public Material[] juese_caizhi;
@@ -94,19 +94,19 @@ public class Youxi_Script : MonoBehaviour
         // unit.
         if (Screen.width > Screen.height)
         {
-            linshi = Screen.height / 5;
+            tuodong_danwei = Screen.height / 5;
         }
         else
         {
-            linshi = Screen.width / 5;
+            tuodong_danwei = Screen.width / 5;
         }
         InitSound();
     }
 
     /// <summary>
-    /// Inclusive at both ends, unlike Random.Range for ints; r(0, 9) can return 9.
+    /// Inclusive at both ends, unlike Random.Range for ints; RandomRange(0, 9) can return 9.
     /// </summary>
-    protected int r(int r1, int r2)
+    protected int RandomRange(int r1, int r2)
     {
         return UnityEngine.Random.Range(r1, r2 + 1);
     }
@@ -153,9 +153,9 @@ public class Youxi_Script : MonoBehaviour
         {
             // Rivals start far away and are moved onto the island one at a time by the countdown.
             qiu[i] = GameObject.Instantiate(qiu_duixiang, new Vector3(10000, 10000, 0), qiu_duixiang.transform.rotation);
-            qiu[i].transform.Find("qiu_juese/qiu 1").GetComponent<SkinnedMeshRenderer>().material = juese_caizhi[r(0, 9)];
+            qiu[i].transform.Find("qiu_juese/qiu 1").GetComponent<SkinnedMeshRenderer>().material = juese_caizhi[RandomRange(0, 9)];
             // Names are drawn with repeats allowed, so two rivals can share a name.
-            qiu[i].name = npc_mingzi[r(0, 43)];
+            qiu[i].name = npc_mingzi[RandomRange(0, 43)];
             qiu[i].GetComponent<Yidong_Script>().mNameText.text = "" + qiu[i].name;
         }
     }
@@ -291,8 +291,8 @@ public class Youxi_Script : MonoBehaviour
         if (Input.GetMouseButtonDown(0))
         {
             float cha_x, cha_y;
-            cha_x = Input.mousePosition.x / linshi - yidongqian_x;
-            cha_y = Input.mousePosition.y / linshi - yidongqian_y;
+            cha_x = Input.mousePosition.x / tuodong_danwei - yidongqian_x;
+            cha_y = Input.mousePosition.y / tuodong_danwei - yidongqian_y;
             yidongqian_x += cha_x;
             yidongqian_y += cha_y;
             yidonghou_x += cha_x;
@@ -300,8 +300,8 @@ public class Youxi_Script : MonoBehaviour
         }
         else if (Input.GetMouseButton(0))
         {
-            yidongqian_x = Input.mousePosition.x / linshi;
-            yidongqian_y = Input.mousePosition.y / linshi;
+            yidongqian_x = Input.mousePosition.x / tuodong_danwei;
+            yidongqian_y = Input.mousePosition.y / tuodong_danwei;
         }
         // Squared distance; the trailing point eases a quarter of the gap per frame while it is
         // more than about 0.45 units behind.
@@ -365,12 +365,12 @@ public class Youxi_Script : MonoBehaviour
             Destroy(ditu);
         }
         GameObject ditu_moxing;
-        ditu_moxing = Resources.Load<GameObject>("changjing/changjing" + r(1, 15));
+        ditu_moxing = Resources.Load<GameObject>("changjing/changjing" + RandomRange(1, 15));
         ditu = (GameObject)GameObject.Instantiate(ditu_moxing, ditu_moxing.transform.position, ditu_moxing.transform.rotation);
         ditu.transform.localScale = new Vector3(2, ditu.transform.localScale.y, 2);
 
         // The same random number picks the ground and its side material, so the two always match.
-        int tudi_suiji = r(1, 6);
+        int tudi_suiji = RandomRange(1, 6);
         ditu.transform.Find("shang").GetComponent<MeshRenderer>().material = Resources.Load<Material>("changjing_caizhi/" + tudi_suiji);
         ditu.transform.Find("beike").GetComponent<MeshRenderer>().material = Resources.Load<Material>("changjing_caizhi/" + tudi_suiji + "_b");
         for (int i = 0; i < 7; i++)
