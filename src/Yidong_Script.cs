@@ -386,22 +386,22 @@ public class Yidong_Script : MonoBehaviour{
             gongjilaiyuan = collider.gameObject;
 
             // 撞击方向
-            float ddd = Mathf.Abs(this.transform.eulerAngles.y - tui_jiaodu);
-            if (ddd > 180){ ddd = 360 - ddd; } // 取0~180的夹角
+            float zhuangji_jiajiao = Mathf.Abs(this.transform.eulerAngles.y - tui_jiaodu);
+            if (zhuangji_jiajiao > 180){ zhuangji_jiajiao = 360 - zhuangji_jiajiao; } // 取0~180的夹角
             if (jiaodu_xianshi != null){
-                Vector3 ddd1 = jiaodu_xianshi.transform.localEulerAngles;
-                ddd1.y = tui_jiaodu;
-                jiaodu_xianshi.transform.localEulerAngles = ddd1;
+                Vector3 xianshi_jiaodu = jiaodu_xianshi.transform.localEulerAngles;
+                xianshi_jiaodu.y = tui_jiaodu;
+                jiaodu_xianshi.transform.localEulerAngles = xianshi_jiaodu;
             }
-            // ddd is the angle between the heading and the push, 0 to 180 across the 0/360 wrap.
+            // zhuangji_jiajiao is the angle between the heading and the push, 0 to 180 across the 0/360 wrap.
             // A head-on hit gives jiasudu near 1, and a hit at 90 degrees gives 0.5. At exactly
             // 180, the previous value is kept.
-            if (ddd < 180){ jiasudu = (180 - ddd) / (180f); }
+            if (zhuangji_jiajiao < 180){ jiasudu = (180 - zhuangji_jiajiao) / (180f); }
 
             // 攻击方的碰撞音效
             Yidong_Script yd = gongjilaiyuan.GetComponent<Yidong_Script>();
             // Both sound branches floor the volume at 0.4, so even light hits stay audible.
-            if (yd.woshijuese == 1 && ddd < 75.0f){
+            if (yd.woshijuese == 1 && zhuangji_jiajiao < 75.0f){
                 youxi.weibu_pengzhuang_yinxiao.volume = jiasudu;
                 if (youxi.weibu_pengzhuang_yinxiao.volume < 0.4f) {
                     youxi.weibu_pengzhuang_yinxiao.volume = 0.4f;
@@ -412,8 +412,8 @@ public class Yidong_Script : MonoBehaviour{
 
             // 自己是 玩家（woshijuese==1）
             if (woshijuese == 1){
-                if (ddd >= 90){
-                    // 撞击方向夹角 ddd >= 90 度：全部为"碰撞"大声音效
+                if (zhuangji_jiajiao >= 90){
+                    // 撞击方向夹角 zhuangji_jiajiao >= 90 度：全部为"碰撞"大声音效
                     youxi.pengzhuang_yinxiao.volume = jiasudu;
                     if (youxi.pengzhuang_yinxiao.volume < 0.4f) {
                         youxi.pengzhuang_yinxiao.volume = 0.4f;
@@ -422,8 +422,8 @@ public class Yidong_Script : MonoBehaviour{
                     youxi.pengzhuang_yinxiao.Play();
                 }
                 else{
-                    // 撞击方向夹角 ddd < 75 度：一种小声音
-                    if (ddd < 75.0f) {
+                    // 撞击方向夹角 zhuangji_jiajiao < 75 度：一种小声音
+                    if (zhuangji_jiajiao < 75.0f) {
 
                         youxi.weibu_pengzhuang_yinxiao.volume = jiasudu;
                         if (youxi.weibu_pengzhuang_yinxiao.volume < 0.4f) {
@@ -496,11 +496,11 @@ public class Yidong_Script : MonoBehaviour{
                 // The killer gains the victim's kills plus one, so chains of kills snowball.
                 gongjilaiyuan.GetComponent<Yidong_Script>().jisha += (jisha + 1);
 
-                Vector3 ddd1 = gongjilaiyuan.GetComponent<Yidong_Script>().mingzi.transform.localScale;
+                Vector3 mingzi_suofang = gongjilaiyuan.GetComponent<Yidong_Script>().mingzi.transform.localScale;
                 // The killer's name tag is counter-scaled with the killer's own scale.
-                ddd1.x = 1f / (gongjilaiyuan.transform.localScale.x);
-                ddd1.y = 1f / (gongjilaiyuan.transform.localScale.y);
-                gongjilaiyuan.GetComponent<Yidong_Script>().mingzi.transform.localScale = ddd1;
+                mingzi_suofang.x = 1f / (gongjilaiyuan.transform.localScale.x);
+                mingzi_suofang.y = 1f / (gongjilaiyuan.transform.localScale.y);
+                gongjilaiyuan.GetComponent<Yidong_Script>().mingzi.transform.localScale = mingzi_suofang;
 
                 if (gongjilaiyuan.GetComponent<Yidong_Script>().woshijuese == 1){ // 如果是玩家 执行下面的语句
                     youxi.luoshui_yinxiao.Play();
@@ -537,9 +537,9 @@ public class Yidong_Script : MonoBehaviour{
     /// </summary>
     protected void daxiao_bianhua(){    
         // Size grows linearly with kills. For example, 0 kills gives 3, and 10 kills gives 6.
-        float ssss = 3 + (this.jisha * 0.3f);
+        float daxiao = 3 + (this.jisha * 0.3f);
 
-        this.gameObject.transform.localScale = new Vector3(ssss, ssss, ssss); // 最小尺寸
+        this.gameObject.transform.localScale = new Vector3(daxiao, daxiao, daxiao); // 最小尺寸
     }       
 
     /// <summary>
