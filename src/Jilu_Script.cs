@@ -58,7 +58,7 @@ public class Jilu_Script : MonoBehaviour {
 			wenjianliu.CreateText ().Close ();
 			CreateDetails ();
 		} else {
-			LoadDetailsFormPath (mSaveFileInfoPath);
+			LoadDetailsFromPath (mSaveFileInfoPath);
 		}
 
 	}
@@ -93,7 +93,7 @@ public class Jilu_Script : MonoBehaviour {
 	}
 
 	//从文件中弄取出进度记录
-	protected void LoadDetailsFormPath(string path) {
+	protected void LoadDetailsFromPath(string path) {
 		duqu_neirong = File.ReadAllText (path);
 		// Content under 4 characters (e.g. the empty file just created) is swapped for the default
 		// string before parsing.

@@ -12,9 +12,9 @@ public class Zishiying_Script : MonoBehaviour {
     /// </summary>
     void Update()
     {
-        float xRatio = Screen.height;
-        float yRatio = Screen.width;
-        float ratio = xRatio / yRatio;
+        float height = Screen.height;
+        float width = Screen.width;
+        float ratio = height / width;
         Vector3 orgpos = transform.localPosition;
         transform.localPosition = new Vector3(orgpos.x, -(2- ratio) * 380 + 578f, orgpos.z);
     }

@@ -29,18 +29,18 @@ public class lizi_fasheqi : MonoBehaviour
 		{
 			// Keeping the remainder holds the spacing even. At most one spawn happens per step.
 			shijian-=jianxi;
-			GameObject a=(GameObject)Instantiate(duixiang,transform.position,transform.rotation);
+			GameObject fashe_duixiang=(GameObject)Instantiate(duixiang,transform.position,transform.rotation);
 			// Settings are copied at spawn, so later edits leave live particles unchanged. The
 			// duixiang object needs a child named pian.
-			a.AddComponent<lizi>();
-			a.GetComponent<lizi>().hp=hp;
-			a.GetComponent<lizi>().sudu=sudu;
-			a.GetComponent<lizi>().zuli=zuli;
-			a.GetComponent<lizi>().bianda=bianda;
-			a.GetComponent<lizi>().duixiang_zizhuan=duixiang_zizhuan;
-			a.GetComponent<lizi>().touming=touming;
+			fashe_duixiang.AddComponent<lizi>();
+			fashe_duixiang.GetComponent<lizi>().hp=hp;
+			fashe_duixiang.GetComponent<lizi>().sudu=sudu;
+			fashe_duixiang.GetComponent<lizi>().zuli=zuli;
+			fashe_duixiang.GetComponent<lizi>().bianda=bianda;
+			fashe_duixiang.GetComponent<lizi>().duixiang_zizhuan=duixiang_zizhuan;
+			fashe_duixiang.GetComponent<lizi>().touming=touming;
 			if(hudu>360.0f){hudu=360.0f;}
-			a.gameObject.transform.Rotate(0,0,Random.Range(-hudu/2,hudu/2));
+			fashe_duixiang.gameObject.transform.Rotate(0,0,Random.Range(-hudu/2,hudu/2));
 		}
 		if(shouming<=0)
 		{
