@@ -218,7 +218,7 @@ public abstract class PBase : MonoBehaviour {
 	// 右上角的 "<" 按钮， 跳转到随机场景
 	protected void OnClickGohome() {
 		// Random.Range with ints excludes the maximum, so this picks P001 or P002.
-		GotoScene("P00" + ((int)Random.Range(1, 3)).ToString());
+		GotoScene("P00" + Random.Range(1, 3).ToString());
 	}
 
 	#endregion snapshot callback

@@ -366,7 +366,7 @@ public class Youxi_Script : MonoBehaviour
         }
         GameObject ditu_moxing;
         ditu_moxing = Resources.Load<GameObject>("changjing/changjing" + RandomRange(1, 15));
-        ditu = (GameObject)GameObject.Instantiate(ditu_moxing, ditu_moxing.transform.position, ditu_moxing.transform.rotation);
+        ditu = GameObject.Instantiate(ditu_moxing, ditu_moxing.transform.position, ditu_moxing.transform.rotation);
         ditu.transform.localScale = new Vector3(2, ditu.transform.localScale.y, 2);
 
         // The same random number picks the ground and its side material, so the two always match.

@@ -29,7 +29,7 @@ public class lizi_fasheqi : MonoBehaviour
 		{
 			// Keeping the remainder holds the spacing even. At most one spawn happens per step.
 			shijian-=jianxi;
-			GameObject fashe_duixiang=(GameObject)Instantiate(duixiang,transform.position,transform.rotation);
+			GameObject fashe_duixiang=Instantiate(duixiang,transform.position,transform.rotation);
 			// Settings are copied at spawn, so later edits leave live particles unchanged. The
 			// duixiang object needs a child named pian.
 			fashe_duixiang.AddComponent<lizi>();
