@@ -67,7 +67,7 @@ public abstract class PBase : MonoBehaviour {
 
 	protected virtual void SuperDestroy() {
 		Store.OnStorePurchasedCallback -= OnNotityPurchased;
-		WJUtils.OnGetFreeRewardVideoClose -= OnNotityGetFree;;
+		WJUtils.OnGetFreeRewardVideoClose -= OnNotityGetFree;
 		// Kills every DOTween tween globally, not only this page's.
 		DG.Tweening.DOTween.KillAll();
 		WJSound2D.StopAllEffect ();
